@@ -64,7 +64,7 @@ public class SongCover : MonoBehaviour
         {
             objOpen.SetActive(true);
         }
-        else if (File.Exists(Application.persistentDataPath + _setup.Nama + ".mp3"))
+        else if (File.Exists(Application.persistentDataPath + "/" + _setup.Nama + ".mp3"))
         {
             StartCoroutine("GetClipFile");
         }
@@ -76,7 +76,7 @@ public class SongCover : MonoBehaviour
 
     IEnumerator GetClipFile()
     {
-        WWW www = new WWW("file:///" + Application.persistentDataPath + _setup.Nama + ".mp3");
+        WWW www = new WWW("file:///" + Application.persistentDataPath + "/" + _setup.Nama + ".mp3");
         while (!www.isDone)
         {
             imgLoadClip.fillAmount = www.progress;
@@ -118,7 +118,7 @@ public class SongCover : MonoBehaviour
         imgLoadClip.fillAmount = 0;
         // The bytes are written before decoding so that a later Setup finds the cached file and
         // skips the download.
-        File.WriteAllBytes(Application.persistentDataPath + _setup.Nama + ".mp3", www.bytes);
+        File.WriteAllBytes(Application.persistentDataPath + "/" + _setup.Nama + ".mp3", www.bytes);
         _audio = www.GetAudioClipCompressed(false);
         _audio.name = _setup.Nama;
         _setup._music = _audio;
@@ -173,7 +173,7 @@ public class SongCover : MonoBehaviour
             {
                 objOpen.SetActive(true);
             }
-            else if (File.Exists(Application.persistentDataPath + _setup.Nama + ".mp3"))
+            else if (File.Exists(Application.persistentDataPath + "/" + _setup.Nama + ".mp3"))
             {
                 StartCoroutine("GetClipFile");
             }
