@@ -171,6 +171,13 @@ public class GameManager : MonoBehaviour
         else
             txtEndResult.text = "Game Over";
 
+        // Stars are stored per song name under "Stars_+" plus the name, the key SongCover reads.
+        if (SongManager.Init.selectedSong.star < starCounts)
+        {
+            SongManager.Init.selectedSong.star = starCounts;
+            PlayerPrefs.SetInt("Stars_+" + SongManager.Init.selectedSong.Nama, starCounts);
+        }
+
         for (int i = 0; i < stars.Length; i++)
         {
             if (i < starCounts)
