@@ -47,11 +47,13 @@ public class Player
         switch (word[0])
         {
             case "wait":
-                for (var t = float.Parse(word[1], CultureInfo.InvariantCulture); t > 0 && !Engine.quitting; t -= 1 / 60f)
+                float.TryParse(word[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds);
+                for (var frames = Math.Round(seconds * 60); frames > 0 && !Engine.quitting; frames--)
                     Engine.Frame();
                 break;
             case "press":
-                Buttons().FirstOrDefault(b => b.name == line.Substring(6).Trim() && Shown(b.obj)).press?.Invoke();
+                var name = string.Join(" ", word.Skip(1)).Trim();
+                Buttons().FirstOrDefault(b => b.name == name && Shown(b.obj)).press?.Invoke();
                 break;
             case "tap":
                 if (int.TryParse(word[1], out var lane) && lane >= 1 && lane <= lanes.Length && lanes[lane - 1])
