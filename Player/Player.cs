@@ -153,6 +153,13 @@ public class Player
 
     static Sprite Sprite(string name) => new Sprite { name = name };
 
+    static GameObject[] Stars(GameObject parent) => Enumerable.Range(1, 3).Select(i =>
+    {
+        var star = Add<Image>("Star " + i, parent);
+        star.sprite = Sprite("star");
+        return star.gameObject;
+    }).ToArray();
+
     static SongSetup LocalSong(int id, string name, int category) =>
         new SongSetup { ID = id, Nama = name, Category = category, _music = AudioClip.Create(name, 8000 * 6, 1, 8000, false) };
 
@@ -199,12 +206,7 @@ public class Player
         cover.objDownload = Add<Button>("Download", cover.gameObject).gameObject;
         cover.imgLoadClip = Add<Image>("Load Bar", cover.gameObject);
         cover.imgLoadClip.fillAmount = 0;
-        cover.stars = new GameObject[3];
-        for (int i = 0; i < 3; i++)
-        {
-            cover.stars[i] = Add<Image>("Star " + (i + 1), cover.gameObject).gameObject;
-            cover.stars[i].GetComponent<Image>().sprite = Sprite("star");
-        }
+        cover.stars = Stars(cover.gameObject);
         cover.gameObject.SetActive(false);
 
         Button("play", "Play", null, menu.PlayGame);
@@ -270,12 +272,7 @@ public class Player
         game._textHighScore = Add<TMP_Text>("High Score", end);
         game._newHighScoreView = Add<TMP_Text>("New", end).gameObject;
         game._newHighScoreView.GetComponent<TMP_Text>().text = "New high score!";
-        game.stars = new GameObject[3];
-        for (int i = 0; i < 3; i++)
-        {
-            game.stars[i] = Add<Image>("Star " + (i + 1), end).gameObject;
-            game.stars[i].GetComponent<Image>().sprite = Sprite("star");
-        }
+        game.stars = Stars(end);
         Button("home", "Home", end, game.ClickHome);
         Button("retry", "Retry", end, game.ClickRetry);
         Button("share", "Share", end, game.Share);
