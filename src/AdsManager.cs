@@ -149,8 +149,8 @@ public class AdsManager : MonoBehaviour
     #region Interstitial
     public void RequestInterstitial()
     {
-        // An InterstitialAd loads once; each show or close builds a fresh one, destroying the
-        // previous.
+        // An InterstitialAd loads once; each close, or a show with none loaded, builds a fresh
+        // one, destroying the previous.
         if (interstitialView != null)
             interstitialView.Destroy();
 
@@ -175,12 +175,11 @@ public class AdsManager : MonoBehaviour
         if (isRemove)
             return;
 
-        // Showing then requesting immediately replaces interstitialView while the shown ad is
-        // open; the close handler then requests yet another.
+        // The shown ad stays in interstitialView until it closes; the close handler requests the
+        // next one.
         if (interstitialView.IsLoaded())
         {
             interstitialView.Show();
-            RequestInterstitial();
         }
         else
         {
