@@ -162,6 +162,7 @@ public class SongCover : MonoBehaviour
         {
             _setup.IsLock = 0;
             isLock = false;
+            objLock.SetActive(false);
             // Storing 0 makes Setup's PlayerPrefs read keep the song unlocked on later visits.
             PlayerPrefs.SetInt("LOCK_DATA_" + _setup.Nama, 0);
 

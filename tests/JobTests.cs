@@ -78,7 +78,9 @@ public class JobTests : PlayerTest
         Menu();
         Do("press 5 unlock", "wait 0.1");
         Assert.Contains("Rewarded video shown: ca-app-pub-1111111111111111/1000000003", log.ToString());
-        Assert.Contains("cover 5/Download: button", Show());
+        var menu = Show();
+        Assert.Contains("cover 5/Download: button", menu);
+        Assert.DoesNotContain("cover 5/Locked", menu);
         Restart();
         Assert.DoesNotContain("cover 5/Locked", Menu());
     }
