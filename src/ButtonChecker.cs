@@ -85,13 +85,13 @@ public class ButtonChecker : MonoBehaviour
         if (_nowClick == null || _nowClick != note)
         {
             _nowClick = note;
-            // With range 1.5, distance under 1.25 is PERFECT, under 1.75 GREAT, above 1.5 MISS
+            // With range 1.5, distance under 1.25 is PERFECT, under 1.75 GREAT, above 2.25 MISS
             // else BAD; linked notes always count PERFECT.
             if (hit.distance - range / 2f < 0.5f || note.link)
                 _gameManager.ShowCombo("PERFECT");
             else if (hit.distance - range / 2f < 1f)
                 _gameManager.ShowCombo("GREAT");
-            else if (hit.distance > range)
+            else if (hit.distance - range / 2f > range)
                 _gameManager.ShowCombo("MISS");
             else
                 _gameManager.ShowCombo("BAD");

@@ -24,17 +24,19 @@ public class RuleTests : PlayerTest
         Assert.Equal(100, Score);
         Tap(1.6f);
         Assert.Equal(150, Score);
+        Tap(2f);
+        Assert.Equal(160, Score);
         Tap(2.6f);
-        Assert.Equal(150, Score);
+        Assert.Equal(160, Score);
         Assert.Equal("0.95", Health);
         Tap(2.6f, note);
-        Assert.Equal(250, Score);
+        Assert.Equal(260, Score);
 
         note.MOVE = true;
         note.longNote = true;
         Place(note, 0.5f);
         Do("wait 0.01", "tap " + lane, "wait 1", "release");
-        Assert.True(Score >= 450);
+        Assert.True(Score >= 460);
 
         var score = Score;
         note.MOVE = true;
