@@ -37,8 +37,9 @@ public class ButtonNote : MonoBehaviour {
         if(!_move || SongManager.Init.Pause)
             return;
 
-        // Movement is per frame, not scaled by deltaTime, so fall speed depends on frame rate.
-        transform.Translate(Vector3.down * _gameManager.speed);
+        // speed is the fall per 1/60 s frame, scaled by deltaTime so fall speed does not depend on
+        // frame rate.
+        transform.Translate(Vector3.down * _gameManager.speed * Time.deltaTime * 60f);
     }
 
     public void SetLink(ButtonNote note){

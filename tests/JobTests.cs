@@ -109,7 +109,10 @@ public class JobTests : PlayerTest
         Assert.False(game.GetComponent<AudioSource>().isPlaying);
         Do("wait 0.2");
         Assert.True(game.GetComponent<AudioSource>().isPlaying);
-        Assert.Single(Notes());
+        var note = Notes().Single();
+        var y = note.transform.position.y;
+        Engine.Frame(0.5f);
+        Assert.True(y - note.transform.position.y > 10 * game.speed);
         var speed = game.speed;
         Do("wait 3");
         Assert.True(Notes().Length > 1);

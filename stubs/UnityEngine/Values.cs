@@ -98,7 +98,7 @@ namespace UnityEngine
     /// <summary>Game time runs in fixed frames of 1/60 s, scaled by timeScale.</summary>
     public static class Time
     {
-        internal const float frame = 1f / 60f;
+        internal static float frame = 1f / 60f;
         internal static double now;
         public static float timeScale = 1;
         public static float deltaTime => frame * timeScale;
