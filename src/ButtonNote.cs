@@ -21,7 +21,7 @@ public class ButtonNote : MonoBehaviour {
     protected float chanceHold = 20f;
 
     // Use this for initialization
-    void Start () {
+    void Awake () {
         _gameManager = FindObjectOfType<GameManager>();
         _box = GetComponent<BoxCollider2D>();
 

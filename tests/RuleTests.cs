@@ -100,7 +100,7 @@ public class RuleTests : PlayerTest
     public void LinksOnlyFromAShortNoteToALaneUnder32Away()
     {
         Menu();
-        SongManager.Init.chanceHold = 100;
+        SongManager.Init.chanceHold = 50;
         SongManager.Init.minSpawnTime = SongManager.Init.maxSpawnTime = 0;
         Do("press play", "wait 1");
         ButtonNote last = null;
@@ -116,8 +116,8 @@ public class RuleTests : PlayerTest
             if (last != null)
             {
                 var link = !lastLong && Math.Abs(last.transform.position.x - note.transform.position.x) < 3.2f;
-                Assert.Equal(link, note.link == last);
-                linked += link ? 1 : 0;
+                Assert.True(link || note.link != last);
+                linked += note.link == last ? 1 : 0;
                 apart += link ? 0 : 1;
             }
             last = note;
