@@ -76,7 +76,7 @@ public class SongCover : MonoBehaviour
 
     IEnumerator GetClipFile()
     {
-        WWW www = new WWW("file:///" + Application.persistentDataPath + "/" + _setup.Nama + ".mp3");
+        using WWW www = new WWW("file:///" + Application.persistentDataPath + "/" + _setup.Nama + ".mp3");
         while (!www.isDone)
         {
             imgLoadClip.fillAmount = www.progress;
@@ -101,7 +101,7 @@ public class SongCover : MonoBehaviour
 
     IEnumerator DownloadClipFile()
     {
-        WWW www = new WWW("http://songs.example/audio/" + _setup.Nama + ".mp3");
+        using WWW www = new WWW("http://songs.example/audio/" + _setup.Nama + ".mp3");
         while (!www.isDone)
         {
             imgLoadClip.fillAmount = www.progress;

@@ -52,7 +52,7 @@ namespace UnityEngine
     /// Fetches the url when made (http through HttpClient, which honours http_proxy; file:// from
     /// disk), so it is done within the frame that asks.
     /// </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient http = new HttpClient();
         public bool isDone => true;
@@ -82,6 +82,9 @@ namespace UnityEngine
         }
 
         public AudioClip GetAudioClipCompressed(bool threeD) => AudioClip.FromMp3(bytes);
+
+        /// <summary>The bytes are managed memory, so there is nothing to free.</summary>
+        public void Dispose() { }
     }
 
     /// <summary>Saved in PlayerPrefs.txt under persistentDataPath, so values last across runs.</summary>
