@@ -95,7 +95,7 @@ namespace UnityEngine
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
     }
 
-    /// <summary>Game time runs in fixed frames of 1/60 s, scaled by timeScale.</summary>
+    /// <summary>Game time runs in frames of Engine.Frame's length, 1/60 s by default, scaled by timeScale.</summary>
     public static class Time
     {
         internal static float frame = 1f / 60f;
