@@ -101,6 +101,7 @@ public class RuleTests : PlayerTest
     {
         Menu();
         SongManager.Init.chanceHold = 50;
+        SongManager.Init.minHold = SongManager.Init.maxHold = 0;
         SongManager.Init.minSpawnTime = SongManager.Init.maxSpawnTime = 0;
         Do("press play", "wait 1");
         ButtonNote last = null;
