@@ -137,8 +137,8 @@ public class SongManager : MonoBehaviour
 
     IEnumerator GetData()
     {
-        WWW www = new WWW("http://songs.example/catalog/PHP/GetDatabase.php");
-        Debug.Log("http://songs.example/catalog/PHP/GetDatabase.php");
+        WWW www = new WWW(addr + php + "GetDatabase.php");
+        Debug.Log(addr + php + "GetDatabase.php");
         while(!www.isDone)
         {
             Debug.Log(www.progress);
