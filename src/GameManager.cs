@@ -94,7 +94,7 @@ public class GameManager : MonoBehaviour
     void Update()
     {
         textScore.text = _score.ToString();
-        healthBar.fillAmount = (float)currentHealth / (float)maxHealth;
+        healthBar.fillAmount = (float)currentHealth / maxHealth;
         if (!play)
             return;
 
