@@ -30,8 +30,6 @@ public class ButtonNote : MonoBehaviour {
         chanceHold = SongManager.Init.chanceHold;
     }
 
-    private Vector3 tempPosition;
-
     // Update is called once per frame
     void Update () {
         if(!_move || SongManager.Init.Pause)
